@@ -382,9 +382,11 @@ namespace WELVAVEX.Bancos
 
                 if (pNext.Execute())
                 {
-                    // The result is kept in _Data under the name "Consecutivo", next to any table
-                    // loaded earlier.
+                    // The result is kept in _Data under the name "Consecutivo".
                     pNext.Data.TableName = "Consecutivo";
+                    // Clear drops the Consecutivo table of an earlier call, whose name this one would
+                    // repeat.
+                    Clear();
                     this._Data.Tables.Add(pNext.Data);
 
                     // If the procedure returns no rows, indexing row 0 throws, and the catch turns
@@ -393,6 +395,7 @@ namespace WELVAVEX.Bancos
                 }
                 else
                 {
+                    Metodos.Save_Msg(this, pNext.MSG_Error, "Next_Identity");
                     this.MsgError = pNext.MSG_Error;
                     return -1;
                 }

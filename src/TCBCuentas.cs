@@ -491,11 +491,15 @@ namespace WELVAVEX.Bancos
                     Sp.Data.TableName = "Consecutivo";
                     // The result table is added to _Data as well; a later load calls Clear before
                     // adding its own table, so Tables[0] still refers to the query result.
+                    // Clear drops the Consecutivo table of an earlier call, whose name this one would
+                    // repeat.
+                    Clear();
                     _Data.Tables.Add(Sp.Data);
                     _Id = Sp.Data.Rows[0].Field<int>(0);
                 }
                 else
                 {
+                    Metodos.Save_Msg(this, Sp.MSG_Error, "Next_Identity");
                     MsgError = Sp.MSG_Error;
                     _Id = -1;
                 }

@@ -302,12 +302,16 @@ namespace WELVAVEX.Bancos
                     vSP.Data.TableName = "Consecutivo";
                     // The result table stays in _Data after this call. Anything that later reads
                     // Tables[0] depends on a Clear happening first.
+                    // Clear drops the Consecutivo table of an earlier call, whose name this one would
+                    // repeat.
+                    Clear();
                     _Data.Tables.Add(vSP.Data);
                     // The first column of the first row is read as int.
                     vIns = vSP.Data.Rows[0].Field<int>(0);
                 }
                 else
                 {
+                    WELVAVEX.Mensajes.Metodos.Save_Msg(this, vSP.MSG_Error, "Next_Identity");
                     this.MsgError = vSP.MSG_Error;
                     vIns = -1;
                 }

@@ -319,11 +319,15 @@ namespace WELVAVEX.Bancos
                     vSP.Data.TableName = "Consecutivo";
                     // The counter result is added to _Data, which is why Guardar clears the data
                     // set afterwards.
+                    // Clear drops the Consecutivo table of an earlier call, whose name this one would
+                    // repeat.
+                    Clear();
                     _Data.Tables.Add(vSP.Data);
                     vIns = vSP.Data.Rows[0].Field<int>(0);
                 }
                 else
                 {
+                    WELVAVEX.Mensajes.Metodos.Save_Msg(this, vSP.MSG_Error, "Next_Identity");
                     this.MsgError = vSP.MSG_Error;
                     vIns = -1;
                 }

@@ -346,12 +346,15 @@ namespace WELVAVEX.Bancos
                 if (spConsecutivoNota.Execute())
                 {
                     spConsecutivoNota.Data.TableName = "Consecutivo";
+                    // Clear drops the Consecutivo table of an earlier call, whose name this one would
+                    // repeat.
+                    Clear();
                     this._Data.Tables.Add(spConsecutivoNota.Data);
                     consecutivo = spConsecutivoNota.Data.Rows[0].Field<int>(0);
                 }
                 else
                 {
-                    // This failure is not logged, unlike the exception path below.
+                    Mensajes.Metodos.Save_Msg(this, spConsecutivoNota.MSG_Error, "Next_Identity");
                     base.MsgError = spConsecutivoNota.MSG_Error;
                     consecutivo = -1;
                 }
