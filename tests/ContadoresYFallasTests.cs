@@ -21,7 +21,8 @@ namespace WELVAVEX.Bancos.Tests
                 Assert.True(pSiguiente() > pPrimero);
             }
 
-            // CB_SigContadorWEB lleva la cuenta de cada empresa por separado.
+            // CB_SigContadorWEB lleva el contador AUXILIARES de cada empresa por separado; pagos y
+            // notas de una empresa toman del mismo.
             TCBInterfazAuxiliares pPagos = new TCBInterfazAuxiliares(pConexion);
             pPagos.Cols.Empresa = Base.NuevaEmpresa();
             TCBInterfazNotas pNotas = new TCBInterfazNotas(pConexion);
@@ -29,7 +30,8 @@ namespace WELVAVEX.Bancos.Tests
             Assert.Equal(1, pPagos.Next_Identity());
             Assert.Equal(2, pPagos.Next_Identity());
             Assert.Equal(1, pNotas.Next_Identity());
-            Assert.Equal(3, pPagos.Next_Identity());
+            pNotas.Cols.Empresa = pPagos.Cols.Empresa;
+            Assert.Equal(3, pNotas.Next_Identity());
         }
 
         [Fact]
