@@ -12,15 +12,16 @@ dir=$top/.db
 sock=$dir/mariadb.sock
 port=3407
 client=(mariadb --no-defaults -uroot --socket="$sock")
+export PATH=$PATH:/usr/sbin
+listo() { "${client[@]}" -e 'SELECT 1' >/dev/null 2>&1; }
 
 case "${1:-}" in
   start)
-    if ! command -v mariadbd >/dev/null 2>&1 && [ ! -x /usr/sbin/mariadbd ]; then
+    if ! command -v mariadbd >/dev/null 2>&1; then
       apt-get update
       DEBIAN_FRONTEND=noninteractive apt-get install -y mariadb-server
     fi
-    export PATH=$PATH:/usr/sbin
-    if ! "${client[@]}" -e 'SELECT 1' >/dev/null 2>&1; then
+    if ! listo; then
       if [ ! -d "$dir/data/mysql" ]; then
         mkdir -p "$dir"
         mariadb-install-db --no-defaults --datadir="$dir/data" --user="$(id -un)" \
@@ -31,10 +32,10 @@ case "${1:-}" in
         --bind-address=127.0.0.1 --skip-name-resolve --pid-file="$dir/mariadb.pid" \
         --log-error="$dir/mariadb.err" --user="$(id -un)" </dev/null >/dev/null 2>&1 &
       for _ in $(seq 60); do
-        "${client[@]}" -e 'SELECT 1' >/dev/null 2>&1 && break
+        listo && break
         sleep 1
       done
-      "${client[@]}" -e 'SELECT 1' >/dev/null || { cat "$dir/mariadb.err"; exit 1; }
+      listo || { cat "$dir/mariadb.err"; exit 1; }
     fi
     "${client[@]}" -e "CREATE DATABASE IF NOT EXISTS bancos;
       CREATE USER IF NOT EXISTS 'bancos'@'127.0.0.1' IDENTIFIED BY 'bancos';
@@ -43,7 +44,6 @@ case "${1:-}" in
     echo "MariaDB listening on 127.0.0.1:$port, database bancos loaded"
     ;;
   stop)
-    export PATH=$PATH:/usr/sbin
     mariadb-admin --no-defaults -uroot --socket="$sock" shutdown 2>/dev/null || true
     ;;
   *)
