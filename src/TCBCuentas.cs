@@ -269,9 +269,13 @@ namespace WELVAVEX.Bancos
             {
                 bool _Res = true;
                 TInsert In = new TInsert(_Transaccion.Conexion);
-                // Next_Identity returns -1 when the procedure fails, and that -1 is then inserted
-                // as the ID; its MsgError is overwritten only if the insert itself also fails.
+                // Next_Identity returns -1 when the procedure fails; it has already logged the
+                // reason and left it in MsgError, so nothing is inserted.
                 Cols.ID = Next_Identity();
+                if (Cols.ID == -1)
+                {
+                    return false;
+                }
                 In.Table = "Cb_Cuentas";
 
                 In.Into("Empresa", new TValue(Cols.Empresa));

@@ -157,6 +157,12 @@ namespace WELVAVEX.Bancos
                 // The number is drawn before the insert and stored back into Cols.ID. This lets
                 // the caller use the new ID for the detail lines after a successful save.
                 Cols.ID = Next_Identity();
+                // On -1 the counter failed, and Next_Identity has logged the reason and left it in
+                // MsgError; nothing is inserted.
+                if (Cols.ID == -1)
+                {
+                    return false;
+                }
                 // Next_Identity left its result rows in _Data, and this empties them before later
                 // reads.
                 _Data.Clear();

@@ -176,10 +176,13 @@ namespace WELVAVEX.Bancos
             {
                 bool resultado = true;
                 TInsert query = new TInsert(this._Transaccion.Conexion);
-                // If the counter fails, Next_Identity returns -1 and the insert still goes ahead
-                // with ID "-1"; the counter's message in MsgError is then replaced only if the
-                // insert also fails.
+                // If the counter fails, Next_Identity returns -1, after logging the reason and
+                // leaving it in MsgError, and nothing is inserted.
                 Cols.ID = Convert.ToString(Next_Identity());
+                if (Cols.ID == "-1")
+                {
+                    return false;
+                }
                 // Clears the table Next_Identity just added under the name "Consecutivo", so the
                 // cached data does not keep the counter result.
                 this._Data.Clear();

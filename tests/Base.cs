@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using MySqlConnector;
 using WELVAVEX.AccesoTablas;
 
 namespace WELVAVEX.Bancos.Tests
@@ -27,6 +28,19 @@ namespace WELVAVEX.Bancos.Tests
         internal static int NuevaEmpresa()
         {
             return Random.Shared.Next(1, int.MaxValue);
+        }
+
+        /// <summary>
+        /// Deja el contador AUXILIARES de la empresa en el mayor INT, asi CB_SigContadorWEB falla al
+        /// avanzarlo.
+        /// </summary>
+        internal static void ContadorAlTope(int pEmpresa)
+        {
+            using MySqlConnection pConexion = new MySqlConnection(Cadena());
+            pConexion.Open();
+            MySqlCommand pComando = new MySqlCommand("INSERT INTO CB_Contadores (Empresa, Nombre, Valor) VALUES (@empresa, 'AUXILIARES', 2147483647)", pConexion);
+            pComando.Parameters.AddWithValue("@empresa", pEmpresa);
+            pComando.ExecuteNonQuery();
         }
 
         /// <summary>

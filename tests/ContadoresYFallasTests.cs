@@ -47,9 +47,10 @@ namespace WELVAVEX.Bancos.Tests
             TCBInterfazNotas pNotas = new TCBInterfazNotas(pMala);
             TCBInterfazNotasDetalle pLineasNota = new TCBInterfazNotasDetalle(pMala);
             ParamFilter pFiltro = new ParamFilter();
+            // Un Guardar que toma el numero de un contador falla ya en Next_Identity, que deja la linea.
             foreach ((TManagerTable pManager, string pMetodo, Func<bool> pLlamada) in new (TManagerTable, string, Func<bool>)[]
             {
-                (pCuentas, "Guardar", pCuentas.Guardar), (pCuentas, "ListKey", pCuentas.ListKey),
+                (pCuentas, "Next_Identity", pCuentas.Guardar), (pCuentas, "ListKey", pCuentas.ListKey),
                 (pCuentas, "Modificar", pCuentas.Modificar), (pCuentas, "Eliminar", pCuentas.Eliminar),
                 (pCuentas, "Listar", () => pCuentas.Listar(pFiltro)), (pCuentas, "ListKey", pCuentas.ListKeyMon),
                 (pCuentas, "Next_Identity", () => pCuentas.Next_Identity() != -1),
@@ -59,14 +60,14 @@ namespace WELVAVEX.Bancos.Tests
                 (pCierres, "ObtenerUltimaFechaCierre", pCierres.ObtenerUltimaFechaCierre),
                 (pCierres, "Next_Identity", () => pCierres.Next_Identity() != -1),
                 (pDepositos, "InsertarDeposito", pDepositos.InsertarDeposito),
-                (pPagos, "Guardar", pPagos.Guardar), (pPagos, "ListKey", pPagos.ListKey),
+                (pPagos, "Next_Identity", pPagos.Guardar), (pPagos, "ListKey", pPagos.ListKey),
                 (pPagos, "Modificar", pPagos.Modificar), (pPagos, "Eliminar", pPagos.Eliminar),
                 (pPagos, "Listar", () => pPagos.Listar(pFiltro)), (pPagos, "Next_Identity", () => pPagos.Next_Identity() != -1),
                 (pLineasPago, "Guardar", pLineasPago.Guardar), (pLineasPago, "ListKey", pLineasPago.ListKey),
                 (pLineasPago, "Modificar", pLineasPago.Modificar), (pLineasPago, "Eliminar", pLineasPago.Eliminar),
                 (pLineasPago, "Listar", () => pLineasPago.Listar(pFiltro)),
                 (pLineasPago, "Next_Identity", () => pLineasPago.Next_Identity() != -1),
-                (pNotas, "Guardar", pNotas.Guardar), (pNotas, "ListKey", pNotas.ListKey),
+                (pNotas, "Next_Identity", pNotas.Guardar), (pNotas, "ListKey", pNotas.ListKey),
                 (pNotas, "Modificar", pNotas.Modificar), (pNotas, "Eliminar", pNotas.Eliminar),
                 (pNotas, "Listar", () => pNotas.Listar(pFiltro)), (pNotas, "Next_Identity", () => pNotas.Next_Identity() != -1),
                 (pLineasNota, "Guardar", pLineasNota.Guardar), (pLineasNota, "ListKey", pLineasNota.ListKey),

@@ -63,6 +63,13 @@ namespace WELVAVEX.Bancos.Tests
 
             Assert.True(pConsulta.Eliminar(), pConsulta.MsgError);
             Assert.False(pConsulta.ListKey());
+
+            // Si el contador falla no se guarda nada con el ID -1.
+            pAlta.Cols.Empresa = Base.NuevaEmpresa();
+            Base.ContadorAlTope(pAlta.Cols.Empresa);
+            Assert.False(pAlta.Guardar());
+            Assert.Contains("Out of range", pAlta.MsgError);
+            Assert.False(pAlta.ListKey());
         }
 
         private static TCBDetalleInterfazAuxiliares LineaPago(int pEmpresa, int pCheque, int pLinea)
@@ -145,6 +152,13 @@ namespace WELVAVEX.Bancos.Tests
 
             Assert.True(pConsulta.Eliminar(), pConsulta.MsgError);
             Assert.False(pConsulta.ListKey());
+
+            // Si el contador falla no se guarda nada con el ID -1.
+            pDebito.Cols.Empresa = Base.NuevaEmpresa();
+            Base.ContadorAlTope(pDebito.Cols.Empresa);
+            Assert.False(pDebito.Guardar());
+            Assert.Contains("Out of range", pDebito.MsgError);
+            Assert.False(pDebito.ListKey());
         }
 
         private static TCBInterfazNotasDetalle LineaNota(int pEmpresa, string pNota, int pLinea)
