@@ -330,11 +330,11 @@ namespace WELVAVEX.Bancos
         }
         /// <summary>
         /// Builds one TRegCierres per row. Record_Col also reassigns Cols, so after this loop Cols
-        /// holds the last row listed. New rows are appended, so ColsList keeps whatever it held
-        /// before the call.
+        /// holds the last row listed. ColsList is emptied first, so it holds this call's rows only.
         /// </summary>
         private void Record_Load_List()
         {
+            this.ColsList.Clear();
             foreach (DataRow pItem in this._Data.Tables[0].Rows)
             {
                 TRegCierres pReg = new TRegCierres();

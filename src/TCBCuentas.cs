@@ -186,7 +186,7 @@ namespace WELVAVEX.Bancos
             }
         }
         /// <summary>
-        /// Loads all accounts of Cols.Empresa in currency Cols.Moneda and appends them to ColsList.
+        /// Loads all accounts of Cols.Empresa in currency Cols.Moneda into ColsList.
         /// Its log entries are tagged "ListKey", the same as the single-record lookup.
         /// </summary>
         public bool ListKeyMon()
@@ -232,8 +232,8 @@ namespace WELVAVEX.Bancos
                         _Eof = false;
                         Clear();
                         _Data.Tables.Add(Qr.Data);
-                        // Record_Load_List appends to ColsList without clearing it, so repeated
-                        // calls on one instance accumulate rows from earlier calls.
+                        // Record_Load_List empties ColsList first, so a repeated call on one
+                        // instance holds this call's rows only.
                         Record_Load_List();
                         return true;
                     }
@@ -423,10 +423,11 @@ namespace WELVAVEX.Bancos
             }
         }
         /// <summary>
-        /// Converts every row of the first table in _Data into a record and appends it to ColsList.
+        /// Replaces ColsList with one record for every row of the first table in _Data.
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList.Clear();
             foreach (DataRow _Item in _Data.Tables[0].Rows)
             {
                 TRegCBCuentas _TCue_1 = new TRegCBCuentas();

@@ -248,11 +248,12 @@ namespace WELVAVEX.Bancos
         }
 
         /// <summary>
-        /// Appends one record per result row to ColsList. Because Record_Col assigns Cols, Cols
+        /// Replaces ColsList with one record per result row. Because Record_Col assigns Cols, Cols
         /// ends up holding the last row read.
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList.Clear();
             foreach (DataRow registro in _Data.Tables[0].Rows)
             {
                 TRegCBDetalleInterfazAuxiliares Item = new TRegCBDetalleInterfazAuxiliares();

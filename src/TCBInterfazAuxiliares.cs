@@ -264,11 +264,12 @@ namespace WELVAVEX.Bancos
         }
 
         /// <summary>
-        /// Appends one record per row to ColsList, leaving the last row also in Cols through
+        /// Replaces ColsList with one record per row, leaving the last row also in Cols through
         /// Record_Col.
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList.Clear();
             foreach (DataRow registro in _Data.Tables[0].Rows)
             {
                 TRegCBInterfazAuxiliares Item = new TRegCBInterfazAuxiliares();

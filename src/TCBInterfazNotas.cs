@@ -258,8 +258,8 @@ namespace WELVAVEX.Bancos
                         _Eof = false;
                         Clear();
                         _Data.Tables.Add(query.Data);
-                        // Rows are appended to ColsList, which is never emptied here, so calling
-                        // Listar twice on one instance accumulates both results.
+                        // Record_Load_List empties ColsList first, so calling Listar twice on one
+                        // instance leaves only the second result.
                         Record_Load_List();
                         return true;
                     }
@@ -293,6 +293,7 @@ namespace WELVAVEX.Bancos
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList.Clear();
             foreach (System.Data.DataRow item in this._Data.Tables[0].Rows)
             {
                 TRegCBInterfazNotas reg = new TRegCBInterfazNotas();

@@ -222,8 +222,8 @@ namespace WELVAVEX.Bancos
                         _Eof = false;
                         Clear();
                         _Data.Tables.Add(query.Data);
-                        // ColsList is not emptied first, so repeated calls accumulate lines from
-                        // earlier results.
+                        // Record_Load_List empties ColsList first, so repeated calls do not keep
+                        // lines from earlier results.
                         Record_Load_List();
                         return true;
                     }
@@ -256,6 +256,7 @@ namespace WELVAVEX.Bancos
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList.Clear();
             foreach (System.Data.DataRow item in this._Data.Tables[0].Rows)
             {
                 TRegCBInterfazNotasDetalle reg = new TRegCBInterfazNotasDetalle();

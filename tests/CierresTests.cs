@@ -26,9 +26,8 @@ namespace WELVAVEX.Bancos.Tests
             Assert.True(pCierres.Guardar(), pCierres.MsgError);
         }
 
-        private static int Contar(ParamFilter pFiltro)
+        private static int Contar(TCBCierres pCierres, ParamFilter pFiltro)
         {
-            TCBCierres pCierres = new TCBCierres(Base.Conexion());
             Assert.True(pCierres.Listar(pFiltro), pCierres.MsgError);
             return pCierres.ColsList.Count;
         }
@@ -68,11 +67,13 @@ namespace WELVAVEX.Bancos.Tests
             Guardar(pEmpresa, Noviembre, "B");
             Guardar(pEmpresa, Octubre, "C");
 
-            // Un ParamFilter nuevo no filtra por fecha.
-            Assert.Equal(3, Contar(new ParamFilter { Empresa = pEmpresa }));
-            Assert.Equal(2, Contar(new ParamFilter { Empresa = pEmpresa, Fecha = Octubre }));
-            Assert.Equal(1, Contar(new ParamFilter { Empresa = pEmpresa, Tipo = "C" }));
-            Assert.True(Contar(new ParamFilter()) >= 3);
+            // Un ParamFilter nuevo no filtra por fecha. El mismo manager sirve a todas: cada Listar
+            // trae solo sus filas.
+            TCBCierres pCierres = new TCBCierres(Base.Conexion());
+            Assert.Equal(3, Contar(pCierres, new ParamFilter { Empresa = pEmpresa }));
+            Assert.Equal(2, Contar(pCierres, new ParamFilter { Empresa = pEmpresa, Fecha = Octubre }));
+            Assert.Equal(1, Contar(pCierres, new ParamFilter { Empresa = pEmpresa, Tipo = "C" }));
+            Assert.True(Contar(pCierres, new ParamFilter()) >= 3);
         }
 
         [Fact]

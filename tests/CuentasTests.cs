@@ -34,9 +34,8 @@ namespace WELVAVEX.Bancos.Tests
             return pCuentas;
         }
 
-        private static string[] Nombres(ParamFilter pFiltro)
+        private static string[] Nombres(TCBCuentas pCuentas, ParamFilter pFiltro)
         {
-            TCBCuentas pCuentas = new TCBCuentas(Base.Conexion());
             Assert.True(pCuentas.Listar(pFiltro), pCuentas.MsgError);
             return pCuentas.ColsList.Select(pCuenta => pCuenta.Nombre).ToArray();
         }
@@ -77,15 +76,16 @@ namespace WELVAVEX.Bancos.Tests
             Guardar(Cuenta(pEmpresa, "Cuenta A", 2, 2, "I"));
             Guardar(Cuenta(pEmpresa, "Otra C", 1, 2, "I"));
 
-            Assert.Equal(new[] { "Cuenta A", "Cuenta B", "Otra C" }, Nombres(new ParamFilter { Empresa = pEmpresa }));
-            Assert.Equal(new[] { "Cuenta B", "Otra C" }, Nombres(new ParamFilter { Empresa = pEmpresa, Moneda = 1 }));
-            Assert.Equal(new[] { "Cuenta A", "Otra C" }, Nombres(new ParamFilter { Empresa = pEmpresa, Estado = 2 }));
-            Assert.Equal(new[] { "Cuenta B" }, Nombres(new ParamFilter { Empresa = pEmpresa, Tipo = "N" }));
-            Assert.Equal(new[] { "Otra C" }, Nombres(new ParamFilter { Empresa = pEmpresa, Nombre = "Otra C" }));
-            Assert.Equal(new[] { "Cuenta A", "Cuenta B" }, Nombres(new ParamFilter { Empresa = pEmpresa, Nombre = "Cuenta", UsarLike = true }));
+            // Un mismo manager para todas las busquedas: cada Listar trae solo sus filas.
+            TCBCuentas pCuentas = new TCBCuentas(Base.Conexion());
+            Assert.Equal(new[] { "Cuenta A", "Cuenta B", "Otra C" }, Nombres(pCuentas, new ParamFilter { Empresa = pEmpresa }));
+            Assert.Equal(new[] { "Cuenta B", "Otra C" }, Nombres(pCuentas, new ParamFilter { Empresa = pEmpresa, Moneda = 1 }));
+            Assert.Equal(new[] { "Cuenta A", "Otra C" }, Nombres(pCuentas, new ParamFilter { Empresa = pEmpresa, Estado = 2 }));
+            Assert.Equal(new[] { "Cuenta B" }, Nombres(pCuentas, new ParamFilter { Empresa = pEmpresa, Tipo = "N" }));
+            Assert.Equal(new[] { "Otra C" }, Nombres(pCuentas, new ParamFilter { Empresa = pEmpresa, Nombre = "Otra C" }));
+            Assert.Equal(new[] { "Cuenta A", "Cuenta B" }, Nombres(pCuentas, new ParamFilter { Empresa = pEmpresa, Nombre = "Cuenta", UsarLike = true }));
 
             // Sin UsarLike el nombre tiene que ser completo: no hay datos.
-            TCBCuentas pCuentas = new TCBCuentas(Base.Conexion());
             Assert.False(pCuentas.Listar(new ParamFilter { Empresa = pEmpresa, Nombre = "Cuenta" }));
             Assert.Equal("No hay datos por mostrar", pCuentas.MsgError);
         }
@@ -101,6 +101,7 @@ namespace WELVAVEX.Bancos.Tests
             TCBCuentas pCuentas = new TCBCuentas(Base.Conexion());
             pCuentas.Cols.Empresa = pEmpresa;
             pCuentas.Cols.Moneda = 1;
+            Assert.True(pCuentas.ListKeyMon(), pCuentas.MsgError);
             Assert.True(pCuentas.ListKeyMon(), pCuentas.MsgError);
             Assert.Equal(new[] { "Colones" }, pCuentas.ColsList.Select(pCuenta => pCuenta.Nombre));
         }

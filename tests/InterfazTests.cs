@@ -57,9 +57,9 @@ namespace WELVAVEX.Bancos.Tests
             TCBInterfazAuxiliares pLista = new TCBInterfazAuxiliares(Base.Conexion());
             Assert.True(pLista.Listar(new ParamFilter { Empresa = pEmpresa, Id = 2 }), pLista.MsgError);
             Assert.Equal((2, true), (pLista.ColsList.Single().ID, pLista.ColsList.Single().Terminado));
-            TCBInterfazAuxiliares pTodos = new TCBInterfazAuxiliares(Base.Conexion());
-            Assert.True(pTodos.Listar(new ParamFilter { Empresa = pEmpresa }), pTodos.MsgError);
-            Assert.Equal(2, pTodos.ColsList.Count);
+            // El segundo Listar del mismo manager trae solo sus filas.
+            Assert.True(pLista.Listar(new ParamFilter { Empresa = pEmpresa }), pLista.MsgError);
+            Assert.Equal(2, pLista.ColsList.Count);
 
             Assert.True(pConsulta.Eliminar(), pConsulta.MsgError);
             Assert.False(pConsulta.ListKey());
@@ -101,6 +101,7 @@ namespace WELVAVEX.Bancos.Tests
 
             TCBDetalleInterfazAuxiliares pLista = new TCBDetalleInterfazAuxiliares(Base.Conexion());
             Assert.True(pLista.Listar(new ParamFilter { Empresa = pEmpresa, Id = 1 }), pLista.MsgError);
+            Assert.True(pLista.Listar(new ParamFilter { Empresa = pEmpresa, Id = 1 }), pLista.MsgError);
             Assert.Equal(new[] { (1, 1, 75.5), (1, 2, 80.25) }, pLista.ColsList.Select(pL => (pL.Cheque, pL.Num_Linea, pL.Monto)).OrderBy(pL => pL.Num_Linea));
 
             Assert.True(pConsulta.Eliminar(), pConsulta.MsgError);
@@ -136,19 +137,19 @@ namespace WELVAVEX.Bancos.Tests
             pConsulta.Cols.Monto = 10.25m;
             Assert.True(pConsulta.Modificar(), pConsulta.MsgError);
 
+            // Un mismo manager para todas las busquedas: cada Listar trae solo sus filas.
+            TCBInterfazNotas pLista = new TCBInterfazNotas(Base.Conexion());
             foreach ((ParamFilter pFiltro, string pId) in new[]
             {
                 (new ParamFilter { Empresa = pEmpresa, Id = 1 }, "1"),
                 (new ParamFilter { Empresa = pEmpresa, Tipo = "C" }, "2")
             })
             {
-                TCBInterfazNotas pLista = new TCBInterfazNotas(Base.Conexion());
                 Assert.True(pLista.Listar(pFiltro), pLista.MsgError);
                 Assert.Equal(pId, pLista.ColsList.Single().ID);
             }
-            TCBInterfazNotas pTodas = new TCBInterfazNotas(Base.Conexion());
-            Assert.True(pTodas.Listar(new ParamFilter { Empresa = pEmpresa }), pTodas.MsgError);
-            Assert.Equal(new[] { 10.25m, 320.45m }, pTodas.ColsList.Select(pN => pN.Monto).OrderBy(pM => pM));
+            Assert.True(pLista.Listar(new ParamFilter { Empresa = pEmpresa }), pLista.MsgError);
+            Assert.Equal(new[] { 10.25m, 320.45m }, pLista.ColsList.Select(pN => pN.Monto).OrderBy(pM => pM));
 
             Assert.True(pConsulta.Eliminar(), pConsulta.MsgError);
             Assert.False(pConsulta.ListKey());
@@ -189,6 +190,7 @@ namespace WELVAVEX.Bancos.Tests
             Assert.True(pConsulta.Modificar(), pConsulta.MsgError);
 
             TCBInterfazNotasDetalle pLista = new TCBInterfazNotasDetalle(Base.Conexion());
+            Assert.True(pLista.Listar(new ParamFilter { Empresa = pEmpresa, Numero = "1" }), pLista.MsgError);
             Assert.True(pLista.Listar(new ParamFilter { Empresa = pEmpresa, Numero = "1" }), pLista.MsgError);
             Assert.Equal(new[] { ("1", 1, false), ("1", 2, true) }, pLista.ColsList.Select(pL => (pL.Nota, pL.Linea, pL.Credito)).OrderBy(pL => pL.Linea));
 
