@@ -118,7 +118,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                TRegCBCuentas Dtl = new TRegCBCuentas();
                 TQuery Qr = new TQuery(_Transaccion.Conexion);
 
                 Qr.Selected(new TField("A", "Empresa"));
@@ -193,7 +192,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                List<TRegCBCuentas> _TCue1 = new List<TRegCBCuentas>();
                 TQuery Qr = new TQuery(_Transaccion.Conexion);
 
                 Qr.Selected(new TField("A", "Empresa"));
@@ -329,7 +327,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                List<TRegCBCuentas> _TCue = new List<TRegCBCuentas>();
                 TQuery Qr = new TQuery(_Transaccion.Conexion);
 
                 Qr.Selected(new TField("A", "Empresa"));

@@ -96,7 +96,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                TRegCBDetalleInterfazAuxiliares vRec = new TRegCBDetalleInterfazAuxiliares();
                 TQuery vQry = new TQuery(_Transaccion.Conexion);
                 vQry.Selected(new TField("A", "Empresa"));
                 vQry.Selected(new TField("A", "Cheque"));
@@ -191,7 +190,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                List<TRegCBDetalleInterfazAuxiliares> lista = new List<TRegCBDetalleInterfazAuxiliares>();
                 TQuery vQry = new TQuery(_Transaccion.Conexion);
                 vQry.Selected(new TField("A", "Empresa"));
                 vQry.Selected(new TField("A", "Cheque"));

@@ -95,7 +95,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                TRegCBInterfazAuxiliares vRec = new TRegCBInterfazAuxiliares();
                 TQuery vQry = new TQuery(_Transaccion.Conexion);
                 vQry.Selected(new TField("A", "Empresa"));
                 vQry.Selected(new TField("A", "ID"));
@@ -207,7 +206,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                List<TRegCBInterfazAuxiliares> lista = new List<TRegCBInterfazAuxiliares>();
                 TQuery vQry = new TQuery(_Transaccion.Conexion);
                 vQry.Selected(new TField("A", "Empresa"));
                 vQry.Selected(new TField("A", "ID"));

@@ -110,8 +110,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                // This record is never used. The loaded values reach Cols through Record_Load.
-                TRegCBInterfazNotas registro = new TRegCBInterfazNotas();
                 TQuery query = new TQuery(this._Transaccion.Conexion);
                 query.Selected(new TField("A", "Empresa"));
                 query.Selected(new TField("A", "ID"));
@@ -224,8 +222,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                // This list is never used. Rows go straight into ColsList.
-                List<TRegCBInterfazNotas> datos = new List<TRegCBInterfazNotas>();
                 TQuery query = new TQuery(this._Transaccion.Conexion);
 
                 query.Selected(new TField("A", "Empresa"));

@@ -100,7 +100,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                TRegCBInterfazNotasDetalle registro = new TRegCBInterfazNotasDetalle();
                 TQuery query = new TQuery(this._Transaccion.Conexion);
                 query.Selected(new TField("A", "Empresa"));
                 query.Selected(new TField("A", "Nota"));
@@ -195,7 +194,6 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                List<TRegCBInterfazNotasDetalle> datos = new List<TRegCBInterfazNotasDetalle>();
                 TQuery query = new TQuery(this._Transaccion.Conexion);
 
                 query.Selected(new TField("A", "Empresa"));
