@@ -337,14 +337,11 @@ namespace WELVAVEX.Bancos
             this.ColsList.Clear();
             foreach (DataRow pItem in this._Data.Tables[0].Rows)
             {
-                TRegCierres pReg = new TRegCierres();
-                pReg = Record_Col(pItem);
-                this.ColsList.Add(pReg);
+                this.ColsList.Add(Record_Col(pItem));
             }
         }
         private void Record_Load()
         {
-            Cols = new TRegCierres();
             Cols = Record_Col(this._Data.Tables[0].Rows[0]);
         }
         /// <summary>

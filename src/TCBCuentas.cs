@@ -427,16 +427,13 @@ namespace WELVAVEX.Bancos
             ColsList.Clear();
             foreach (DataRow _Item in _Data.Tables[0].Rows)
             {
-                TRegCBCuentas _TCue_1 = new TRegCBCuentas();
                 // Record_Col also reassigns Cols, so after a list load Cols holds the last row
                 // converted.
-                _TCue_1 = Record_Col(_Item);
-                ColsList.Add(_TCue_1);
+                ColsList.Add(Record_Col(_Item));
             }
         }
         private void Record_Load()
         {
-            Cols = new TRegCBCuentas();
             Cols = Record_Col(_Data.Tables[0].Rows[0]);
         }
         /// <summary>

@@ -254,15 +254,12 @@ namespace WELVAVEX.Bancos
             ColsList.Clear();
             foreach (DataRow registro in _Data.Tables[0].Rows)
             {
-                TRegCBDetalleInterfazAuxiliares Item = new TRegCBDetalleInterfazAuxiliares();
-                Item = Record_Col(registro);
-                ColsList.Add(Item);
+                ColsList.Add(Record_Col(registro));
             }
         }
 
         private void Record_Load()
         {
-            Cols = new TRegCBDetalleInterfazAuxiliares();
             Cols = Record_Col(_Data.Tables[0].Rows[0]);
         }
 

@@ -270,15 +270,12 @@ namespace WELVAVEX.Bancos
             ColsList.Clear();
             foreach (DataRow registro in _Data.Tables[0].Rows)
             {
-                TRegCBInterfazAuxiliares Item = new TRegCBInterfazAuxiliares();
-                Item = Record_Col(registro);
-                ColsList.Add(Item);
+                ColsList.Add(Record_Col(registro));
             }
         }
 
         private void Record_Load()
         {
-            Cols = new TRegCBInterfazAuxiliares();
             Cols = Record_Col(_Data.Tables[0].Rows[0]);
         }
 

@@ -292,9 +292,7 @@ namespace WELVAVEX.Bancos
             ColsList.Clear();
             foreach (System.Data.DataRow item in this._Data.Tables[0].Rows)
             {
-                TRegCBInterfazNotas reg = new TRegCBInterfazNotas();
-                reg = Record_Col(item);
-                ColsList.Add(reg);
+                ColsList.Add(Record_Col(item));
             }
         }
 
@@ -303,7 +301,6 @@ namespace WELVAVEX.Bancos
         /// </summary>
         private void Record_Load()
         {
-            Cols = new TRegCBInterfazNotas();
             Cols = Record_Col(this._Data.Tables[0].Rows[0]);
         }
 

@@ -257,9 +257,7 @@ namespace WELVAVEX.Bancos
             ColsList.Clear();
             foreach (System.Data.DataRow item in this._Data.Tables[0].Rows)
             {
-                TRegCBInterfazNotasDetalle reg = new TRegCBInterfazNotasDetalle();
-                reg = Record_Col(item);
-                ColsList.Add(reg);
+                ColsList.Add(Record_Col(item));
             }
         }
 
@@ -268,7 +266,6 @@ namespace WELVAVEX.Bancos
         /// </summary>
         private void Record_Load()
         {
-            Cols = new TRegCBInterfazNotasDetalle();
             Cols = Record_Col(this._Data.Tables[0].Rows[0]);
         }
 
