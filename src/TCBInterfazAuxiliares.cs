@@ -308,7 +308,7 @@ namespace WELVAVEX.Bancos
         {
             try
             {
-                int vIns = -1;
+                int vConsecutivo = -1;
                 TStoreProcedure vSP = new TStoreProcedure(_Transaccion.Conexion);
                 vSP.ResultData = true;
                 vSP.SpName = "CB_SigContadorWEB";
@@ -325,15 +325,15 @@ namespace WELVAVEX.Bancos
                     // repeat.
                     Clear();
                     _Data.Tables.Add(vSP.Data);
-                    vIns = vSP.Data.Rows[0].Field<int>(0);
+                    vConsecutivo = vSP.Data.Rows[0].Field<int>(0);
                 }
                 else
                 {
                     WELVAVEX.Mensajes.Metodos.Save_Msg(this, vSP.MSG_Error, "Next_Identity");
                     this.MsgError = vSP.MSG_Error;
-                    vIns = -1;
+                    vConsecutivo = -1;
                 }
-                return vIns;
+                return vConsecutivo;
             }
             catch (Exception ec)
             {
