@@ -38,8 +38,9 @@ namespace WELVAVEX.Bancos.Tests
         {
             using MySqlConnection pConexion = new MySqlConnection(Cadena());
             pConexion.Open();
-            MySqlCommand pComando = new MySqlCommand("INSERT INTO CB_Contadores (Empresa, Nombre, Valor) VALUES (@empresa, 'AUXILIARES', 2147483647)", pConexion);
+            MySqlCommand pComando = new MySqlCommand("INSERT INTO CB_Contadores (Empresa, Nombre, Valor) VALUES (@empresa, 'AUXILIARES', @valor)", pConexion);
             pComando.Parameters.AddWithValue("@empresa", pEmpresa);
+            pComando.Parameters.AddWithValue("@valor", int.MaxValue);
             pComando.ExecuteNonQuery();
         }
 
