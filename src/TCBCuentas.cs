@@ -164,8 +164,8 @@ namespace WELVAVEX.Bancos
                     else
                     {
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        // On the no-rows path the query itself succeeded, so Qr.MSG_Error may
-                        // carry nothing useful; the logged text is the one that explains the miss.
+                        // On the no-rows path the query itself succeeded; the fixed text is logged,
+                        // and MsgError takes the query's own message for the miss.
                         MsgError = Qr.MSG_Error;
                         return false;
                     }

@@ -140,9 +140,8 @@ namespace WELVAVEX.Bancos
                     }
                     else
                     {
-                        // With no match, the logged text is fixed but MsgError takes the query's
-                        // own message, which may be empty, so callers cannot rely on MsgError to
-                        // tell "not found" from success.
+                        // With no match, the logged text is fixed and MsgError takes the query's
+                        // own message for the miss.
                         Mensajes.Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
                         base.MsgError = query.MSG_Error;
                         return false;

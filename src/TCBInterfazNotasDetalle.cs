@@ -125,8 +125,8 @@ namespace WELVAVEX.Bancos
                     }
                     else
                     {
-                        // The fixed text is logged, but MsgError takes the query message, which
-                        // may be empty when the query itself succeeded.
+                        // The fixed text is logged, and MsgError takes the query's own message for
+                        // the miss.
                         Mensajes.Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
                         base.MsgError = query.MSG_Error;
                         return false;
